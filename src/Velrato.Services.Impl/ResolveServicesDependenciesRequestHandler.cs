@@ -1,0 +1,6 @@
+using Velrato.Core.Interfaces;
+using Velrato.Services.Interfaces;
+
+namespace Velrato.Services.Impl
+{
+}
