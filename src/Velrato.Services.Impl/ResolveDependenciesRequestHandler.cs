@@ -126,11 +126,7 @@ namespace Velrato.Services.Impl
             IServiceImpl[] services = diagnosticsServiceLocatorService.GetAllRegisteredServices<IServiceImpl>();
             foreach (IServiceImpl service in services)
             {
-                IServiceImpl serviceImpl = service as IServiceImpl;
-                if (serviceImpl != null)
-                {
-                    serviceImpl.DoSetup();
-                }
+                service.DoSetup();
             }
             return true;
         }
