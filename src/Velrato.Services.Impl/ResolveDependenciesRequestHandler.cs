@@ -96,7 +96,7 @@ namespace Velrato.Services.Impl
     }
     
     [Serializable]
-    public class ResolveServicesDependenciesRequest : Velrato.Core.Interfaces.IRequest
+    public class ResolveServicesDependenciesRequest : IRequest
     {
         
     }
