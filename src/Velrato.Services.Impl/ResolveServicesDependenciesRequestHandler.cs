@@ -1,6 +1,0 @@
-using Velrato.Core.Interfaces;
-using Velrato.Services.Interfaces;
-
-namespace Velrato.Services.Impl
-{
-}
